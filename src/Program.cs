@@ -21,7 +21,7 @@ namespace smres_patcher
             if (args.Length < 2)
             {
                 Console.WriteLine("Usage:");
-                Console.WriteLine("smres-patcher    [-t smali|xml] [-b backup_folder] [-r] {-p patch_file.in}  {-f input_folder}");
+                Console.WriteLine("smres-patcher    [-t smali|xml] [-b backup_folder] [-r] {-p patch_file.in}  {-i input_folder}");
                 Console.WriteLine("-t:      indicates the target files (defaults to smali)");
                 Console.WriteLine("-b:      backups every modified file in the specified path");
                 Console.WriteLine("-r:      process all files in sub-folders (disabled by default)");
@@ -159,7 +159,7 @@ namespace smres_patcher
             // Each file adds 100/count percent; a line is printed each time another 10% mark is
             // passed, e.g. 3 files give 33.33, 66.67 and 100.
             float progressIncrement = (100 / (float)files.Length);
-            float progressMark = progressIncrement * 10;
+            float progressMark = 10;
 
             foreach (string file in files)
             {
@@ -183,6 +183,9 @@ namespace smres_patcher
                     Console.Error.WriteLine();
                 }
             }
+
+            // writes out the log file
+            patches.Dispose();
 
             Console.WriteLine("### 100% completed");
             return 0;

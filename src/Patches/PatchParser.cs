@@ -145,7 +145,6 @@ namespace smres_patcher.Patches
             if (log != null)
             {
                 log.Flush();
-                log.BaseStream.Dispose();
                 log.Dispose();
             }
         }

@@ -20,6 +20,16 @@ namespace smres_patcher.Patches
         }
 
         /// <summary>
+        /// Tells whether the line is a ".method" line whose method matches the reference, compared
+        /// as IsValidMethodCall compares calls.
+        /// </summary>
+        internal static bool IsValidMethodDefinition(JavaMethod reference, SmaliLine def)
+        {
+            return def.OPCode == SmaliOPCodes.MethodStart
+                && reference.Equals(new JavaMethod(LastSubstringPart(def.lineTrimed)), false, true);
+        }
+
+        /// <summary>
         /// '*' becomes ".*" and '?' becomes "."; other text is escaped, e.g. "a*b?" gives "a.*b.".
         /// The match is not anchored.
         /// </summary>
@@ -137,6 +147,18 @@ namespace smres_patcher.Patches
             return true;
         }
 
+        /// <summary>
+        /// Writes a call line back from its changed method, keeping the opcode and registers
+        /// before the comma that follows the "{...}" part.
+        /// </summary>
+        internal static void WriteMethodCall(SmaliLine call)
+        {
+            int comma = call.line.IndexOf(',', call.line.IndexOf('}'));
+
+            call.line = call.line.Substring(0, comma + 1) + " " + call.method;
+            call.ParseAgain();
+        }
+
         // break-line multiple lines must not be present
         public static void SmaliLineExpandedHelper(List<SmaliLine> lines, ref int index)
         {
@@ -174,6 +196,19 @@ namespace smres_patcher.Patches
         }
 
 
+
+        /// <summary>
+        /// Inserts the code as new lines at index and returns how many lines were inserted.
+        /// </summary>
+        internal static int InsertCode(List<SmaliLine> lines, int index, string code)
+        {
+            int last = index;
+
+            lines.Insert(index, new SmaliLine(code));
+            SmaliLineExpandedHelper(lines, ref last);
+
+            return last - index + 1;
+        }
 
         /// <summary>
         /// Trims the list in place and returns its non-empty entries in order.

@@ -9,7 +9,8 @@ namespace smres_patcher.Patches.Smali
     /// </summary>
     class ClassInterfaceChange : IPatchSmali
     {
-        private readonly string directive, type, newType;
+        private readonly string directive;
+        protected readonly string type, newType;
 
         public ClassInterfaceChange(string type, string newType): this(".implements", type, newType)
         {

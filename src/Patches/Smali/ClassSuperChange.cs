@@ -9,12 +9,8 @@ namespace smres_patcher.Patches.Smali
     /// </summary>
     class ClassSuperChange : ClassInterfaceChange
     {
-        private readonly string oldSuper, newSuper;
-
         public ClassSuperChange(string oldSuper, string newSuper): base(".super", oldSuper, newSuper)
         {
-            this.oldSuper = oldSuper.Trim();
-            this.newSuper = newSuper.Trim();
         }
 
         public override int Patch(List<SmaliLine> lines, LogOutput log)
@@ -29,11 +25,11 @@ namespace smres_patcher.Patches.Smali
                     case SmaliOPCodes.InvokeDirect:
                     case SmaliOPCodes.InvokeSuper_Range:
                     case SmaliOPCodes.InvokeDirect_Range:
-                        if (line.method.jClass == oldSuper)
+                        if (line.method.jClass == type)
                         {
                             string oldLine = line.lineTrimed;
 
-                            line.method.jClass = newSuper;
+                            line.method.jClass = newType;
                             Utils.WriteMethodCall(line);
                             log("Method call modified: " + oldLine + " => " + line.lineTrimed);
                             patches++;

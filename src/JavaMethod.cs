@@ -45,11 +45,14 @@ namespace smres_patcher
 
             //get the method name (optional)
             r = signature.IndexOf('(', i);
-            // A '(' at index 0 gives no name, so r stays 0 and the argument loop still starts
-            // there, reading '(' as a primitive argument.
+            // A '(' at index 0 gives no name; the argument loop then starts after it.
             if (r > 0)
             {
                 jName = signature.Substring(i, r - i);
+                r++; // skip the token '(' in next loops
+            }
+            else if (r == 0)
+            {
                 r++; // skip the token '(' in next loops
             }
             else
@@ -344,14 +347,14 @@ namespace smres_patcher
         }
 
         /// <summary>
-        /// Hashes the argument array by reference, so two instances that Equals calls equal can
-        /// still hash differently.
+        /// Hashes the argument array by its contents, so two references parsed from the same text
+        /// hash the same.
         /// </summary>
         public override int GetHashCode()
         {
             int hash = unchecked(-894792381 * -1521134295) + EqualityComparer<string>.Default.GetHashCode(jClass);
             hash = -1521134295 * hash + EqualityComparer<string>.Default.GetHashCode(jName);
-            hash = -1521134295 * hash + EqualityComparer<string[]>.Default.GetHashCode(jArguments);
+            hash = -1521134295 * hash + (jArguments != null ? string.Concat(jArguments).GetHashCode() : 0);
             return -1521134295 * hash + EqualityComparer<string>.Default.GetHashCode(jReturn);
         }
 

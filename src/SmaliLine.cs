@@ -100,6 +100,7 @@ namespace smres_patcher
                 if (annotationStart)
                 {
                     OPCode = SmaliOPCodes.Annotation;
+                    return;
                 }
                 else if (!annotationEnd)
                 {
@@ -262,10 +263,10 @@ namespace smres_patcher
                 else
                 {
                     // The prefix letter is reused and the numbers counted up, e.g. "v2 .. v5"
-                    // gives v2, v3, v4, v5; byte.Parse limits register numbers to 0-255.
+                    // gives v2, v3, v4, v5; range calls allow register numbers up to 65535.
                     char i0 = r0[0];
-                    int n0 = byte.Parse(r0.Substring(1));
-                    int n1 = byte.Parse(r1.Substring(1));
+                    int n0 = ushort.Parse(r0.Substring(1));
+                    int n1 = ushort.Parse(r1.Substring(1));
 
                     this.registers = new string[n1 - n0 + 1 /* n1 first value */ /* there is a more simple method? */];
 

@@ -71,10 +71,12 @@ namespace smres_patcher.Tests
                 """), smali);
         }
 
-        [Fact]
-        public void CallModifyReplacesTheGivenParts()
+        [Theory]
+        [InlineData("check(Z)V")]
+        [InlineData("(Z)V")]
+        public void CallModifyReplacesTheGivenParts(string reference)
         {
-            string smali = PatchSmali(Smali, "[method-call-modify]\ncheck(Z)V\nLcom/b/M;->verify\n");
+            string smali = PatchSmali(Smali, "[method-call-modify]\n" + reference + "\nLcom/b/M;->verify\n");
 
             Assert.Equal(Smali.Replace("Lcom/a/L;->check(Z)V", "Lcom/b/M;->verify(Z)V"), smali);
         }

@@ -60,9 +60,8 @@ namespace smres_patcher
                 return;
             }
 
-            // TrimStart with an empty array trims whitespace; OPCode is reset because this may run
-            // again on a changed line.
-            this.lineTrimed = line.TrimStart(new char[0]);
+            // OPCode is reset because this may run again on a changed line.
+            this.lineTrimed = line.TrimStart();
             OPCode = SmaliOPCodes.Unknown;
 
             if (lineTrimed.Length == 0)
@@ -206,7 +205,7 @@ namespace smres_patcher
                 case SmaliOPCodes.MoveException:
                     // The single operand after the opcode is the target register, e.g. "v0".
                     this.registers = new string[] {
-                        this.lineTrimed.Substring(invokeCmdLen + 1).TrimStart(new char[0])
+                        this.lineTrimed.Substring(invokeCmdLen + 1).TrimStart()
                     };
                     return;
 
@@ -236,7 +235,7 @@ namespace smres_patcher
             r = this.lineTrimed.IndexOf('}', i);
 
             // registers
-            this.registers = this.lineTrimed.Substring(i + 1, r - i - 1)/*inside the {}*/.Split(new char[] { ',' });
+            this.registers = this.lineTrimed.Substring(i + 1, r - i - 1)/*inside the {}*/.Split(',');
             for (i = 0; i < this.registers.Length; i++)
             {
                 this.registers[i] = this.registers[i].Trim();

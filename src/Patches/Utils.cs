@@ -167,7 +167,7 @@ namespace smres_patcher.Patches
             if (sl.line != null && sl.line.IndexOf('\n') >= 0)
             {
                 // starting from the 2nd line to last line
-                string[] split = sl.line.Replace("\r\n", "\n").Split(new char[] { '\n' });
+                string[] split = sl.line.Replace("\r\n", "\n").Split('\n');
 
                 // first line is the same of the break-line line,
                 // so doesn't need a new instance

@@ -330,7 +330,7 @@ namespace smres_patcher
                 result--;
             }
 
-            if (argsExists && Utils.ArrayAreEquals(jArguments, other.jArguments) == true)
+            if (argsExists && Utils.ArrayAreEquals(jArguments, other.jArguments))
             {
                 // result = 1
                 result--;

@@ -176,8 +176,7 @@ namespace smres_patcher.Patches
             // ones before it.
             foreach (IPatchSmali operation in patchOperations)
             {
-                int applied = operation.Patch(lines, logOutput);
-                patchesApplied += applied;
+                patchesApplied += operation.Patch(lines, logOutput);
             }
 
 
